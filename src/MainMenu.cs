@@ -64,21 +64,21 @@ public class MainMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// Writes every slider to the mixer each frame, so a mute set by the toggles below lasts only
-    /// until the next Update.
+    /// Writes every slider to the mixer each frame; a channel muted by the toggles below stays at
+    /// -80 dB until it is unmuted.
     /// </summary>
     void Update()
     {
         musicVol = musicSlider.value;
         // Each name must match a parameter exposed on the mixer, or SetFloat will not change
         // anything.
-        mainOutput.SetFloat("Music", musicVol);
+        mainOutput.SetFloat("Music", musicMute ? -80f : musicVol);
 
         sfxVol = sfxSlider.value;
-        mainOutput.SetFloat("SFX", sfxVol);
+        mainOutput.SetFloat("SFX", sfxMute ? -80f : sfxVol);
 
         voiceVol = voiceSlider.value;
-        mainOutput.SetFloat("Voice", voiceVol);
+        mainOutput.SetFloat("Voice", voiceMute ? -80f : voiceVol);
 
         masterVol = masterSlider.value;
         mainOutput.SetFloat("Master", masterVol);
@@ -162,14 +162,14 @@ public class MainMenu : MonoBehaviour
     {
         if (musicMute == false)
         {
-            // -80 dB is used as silence; unmuting sets 0 dB and ignores the slider's value.
+            // -80 dB is used as silence; unmuting gives the slider's level back.
             mainOutput.SetFloat("Music", -80f);
             musicMute = true;
         }
 
         else
         {
-            mainOutput.SetFloat("Music", 0);
+            mainOutput.SetFloat("Music", musicSlider.value);
             musicMute = false;
         }
     }
@@ -185,7 +185,7 @@ public class MainMenu : MonoBehaviour
 
         else
         {
-            mainOutput.SetFloat("SFX", 0);
+            mainOutput.SetFloat("SFX", sfxSlider.value);
             sfxMute = false;
         }
     }
@@ -200,7 +200,7 @@ public class MainMenu : MonoBehaviour
 
         else
         {
-            mainOutput.SetFloat("Voice", 0);
+            mainOutput.SetFloat("Voice", voiceSlider.value);
             voiceMute = false;
         }
     }
