@@ -127,13 +127,18 @@ namespace UnityEngine
         {
             Vector2 d = a_direction.normalized * a_distance;
             RaycastHit2D best = new RaycastHit2D { distance = float.MaxValue };
+            float bestCentre = float.MaxValue;
             foreach (Component c in Host.s_components)
             {
                 if (!(c is Collider2D collider) || !collider.Live(a_layerMask)) continue;
                 (Vector2 min, Vector2 max) b = collider.box;
-                if (Enter(a_origin, d, b.min - a_half, b.max + a_half, out float t) && t * a_distance < best.distance)
+                if (!Enter(a_origin, d, b.min - a_half, b.max + a_half, out float t)) continue;
+                // of the boxes met at the same distance, the one whose centre is nearest the origin
+                float centre = ((b.min + b.max) * 0.5f - a_origin).magnitude;
+                if (t * a_distance < best.distance || t * a_distance == best.distance && centre < bestCentre)
                 {
                     best = new RaycastHit2D { collider = collider, distance = t * a_distance };
+                    bestCentre = centre;
                 }
             }
             return best.collider == null ? default : best;
