@@ -10,10 +10,12 @@ using Xunit;
 public static class Play
 {
     /*
-     * A fresh engine at the main menu, then the commands; returns what they printed
+     * A fresh program at the main menu, then the commands; returns what they printed
      */
     public static string Start(params string[] a_commands)
     {
+        LobbyController.isMech = false;
+        LobbyController.chosenFaction = Faction.NULL;
         Scenes.Start();
         return Run(a_commands);
     }
