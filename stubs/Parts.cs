@@ -32,14 +32,9 @@ namespace UnityEngine
 
         public bool isPlaying { get; private set; }
 
-        /*
-         * The clip last played as a one-shot, for the host to show
-         */
-        public AudioClip lastOneShot { get; private set; }
-
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
-        public void PlayOneShot(AudioClip a_clip, float a_volumeScale = 1) => lastOneShot = a_clip;
+        public void PlayOneShot(AudioClip a_clip, float a_volumeScale = 1) { }
     }
 
     public class ParticleSystem : Component
