@@ -1,6 +1,5 @@
 // The one helper: a fresh host for each test, driven by the example's typed commands.
 using System.IO;
-using System.Reflection;
 using Mirror;
 using UnityEngine;
 using Xunit;
@@ -47,13 +46,5 @@ public static class Play
 
     public static GameObject Player(int a_client = 0) => NetworkServer.connections[a_client].identity.gameObject;
 
-    public static T Field<T>(object a_target, string a_name)
-    {
-        for (System.Type t = a_target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(a_name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return (T)f.GetValue(a_target);
-        }
-        throw new System.MissingFieldException(a_name);
-    }
+    public static T Field<T>(object a_target, string a_name) => (T)Scenes.Field(a_target, a_name).GetValue(a_target);
 }
