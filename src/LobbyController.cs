@@ -69,6 +69,14 @@ public class LobbyController : NetworkBehaviour
 
             Console.Instance().LogText("Lobby controller activated");
 
+            foreach(LobbyController lc in FindObjectsOfType<LobbyController>())     //place the players that were enabled before ours
+            {
+                if(lc != this && lc.enabled)
+                {
+                    lc.OnEnable();
+                }
+            }
+
             // Mech roles can never be claimed from a mobile device, but drill roles can.
             if(Application.isMobilePlatform)
             {
@@ -98,7 +106,13 @@ public class LobbyController : NetworkBehaviour
         else
         {
             // Nameplate parents are taken from the local player's controller, because that copy
-            // owns the visible lobby UI.
+            // owns the visible lobby UI; where our player has not spawned yet, our controller
+            // places this nameplate once it is enabled.
+            if(NetworkClient.connection.identity == null)
+            {
+                return;
+            }
+
             LobbyController otherPlayer = NetworkClient.connection.identity.GetComponent<LobbyController>();        //get our lobby controller
 
             // Late joiners see existing claims through these synced flags, since the class RPCs

@@ -60,8 +60,8 @@ public class MechController : NetworkBehaviour
     const float attackHitDelay = 0.2f;
 
     [SerializeField] private ParticleSystem attackChargeParticles;
-    Color attackChargeParticleStartColor = new Color(0, 0, 255, 100);
-    Color attackChargeParticleEndColor = new Color(255, 0, 0, 100);
+    Color attackChargeParticleStartColor = new Color(0, 0, 1, 100 / 255f);
+    Color attackChargeParticleEndColor = new Color(1, 0, 0, 100 / 255f);
     float attackChargeParticleLerpTime = 0;
 
     [SerializeField] private ParticleSystem explosionParticles;
@@ -185,6 +185,11 @@ public class MechController : NetworkBehaviour
         mechObject.SetActive(true);
     }
 
+    void OnDisable()
+    {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
+    }
+
     [Command]
     void CmdHumanSetup()
     {
@@ -262,6 +267,7 @@ public class MechController : NetworkBehaviour
         if(mechObject.transform.position.y <= 0)
         {
             CmdKillMech();
+            enabled = false;        //send the kill once; the RPC disables the other copies
         }
 
         //Movement

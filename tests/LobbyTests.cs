@@ -1,3 +1,4 @@
+using System.Reflection;
 using Mirror;
 using TMPro;
 using UnityEngine;
@@ -75,6 +76,19 @@ public class LobbyTests
         // as a client that joins now sees it: the nameplate still in its own lobby UI, then the controller enabled
         bob.transform.SetParent(Play.Find("LobbyUI", Play.Player(1)).transform);
         Play.Run("remote 1 NetworkPlayer.CmdLobbyMode", "frames 2");
+        Assert.Equal(Slot("AlienMechSlot"), bob.transform.parent);
+
+        // that copy enabled before the joiner's own player exists, then the joiner's controller enabled
+        bob.transform.SetParent(Play.Find("LobbyUI", Play.Player(1)).transform);
+        LobbyController own = Play.Player().GetComponent<LobbyController>(), other = Play.Player(1).GetComponent<LobbyController>();
+        PropertyInfo identity = typeof(NetworkConnection).GetProperty("identity");
+        object ownIdentity = identity.GetValue(NetworkClient.connection);
+        identity.SetValue(NetworkClient.connection, null);
+        other.enabled = false;
+        other.enabled = true;
+        identity.SetValue(NetworkClient.connection, ownIdentity);
+        own.enabled = false;
+        own.enabled = true;
         Assert.Equal(Slot("AlienMechSlot"), bob.transform.parent);
     }
 

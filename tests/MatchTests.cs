@@ -129,7 +129,7 @@ public class MatchTests
     public void DrivingOverOreCountsItOnceShowsTheCountsAndRemovesIt()
     {
         Play.Start(hostDrill);
-        Play.Run("frames 6");
+        Play.Run("remote 0 ResourceManager.CmdSetSeed 1234", "frames 6");
         Transform ore = null;
         foreach (GameObject go in Host.objects)
         {
@@ -146,9 +146,11 @@ public class MatchTests
         Assert.Equal(inventory.GetCopper().ToString(), Play.Find("CopperText").GetComponent<TextMeshProUGUI>().text);
         Assert.True(ore == null);
 
+        // the drill may have met ore where it spawned
+        int copper = inventory.GetCopper(), iron = inventory.GetIron();
         inventory.AddCopper(0);
-        inventory.AddIron(-2);
-        Assert.Equal(0, inventory.GetCopper());
+        inventory.AddIron(-2 - iron);
+        Assert.Equal(copper, inventory.GetCopper());
         Assert.Equal(-2, inventory.GetIron());
     }
 
