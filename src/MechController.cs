@@ -264,7 +264,7 @@ public class MechController : NetworkBehaviour
         if(!hasAuthority)
             return;
 
-        if(mechObject.transform.position.y <= 0)
+        if(mechObject.transform.position.y <= deathHeight)
         {
             CmdKillMech();
             enabled = false;        //send the kill once; the RPC disables the other copies
