@@ -727,7 +727,7 @@ public class MechController : NetworkBehaviour
     {
         //ATTACK
 
-        float attackPercent = ((float)attackLevel/(float)GetComponent<Upgrades>().attack.Length) * 100.0f;
+        float attackPercent = ((float)attackLevel/GetComponent<Upgrades>().attack.Length) * 100.0f;
 
         if(isHuman)
             humanAttackUpgradeBar.localScale = new Vector3(attackPercent/100.0f, 1, 1);
@@ -736,7 +736,7 @@ public class MechController : NetworkBehaviour
 
         //SPEED
 
-        float speedPercent = ((float)speedLevel/(float)GetComponent<Upgrades>().speed.Length) * 100.0f;
+        float speedPercent = ((float)speedLevel/GetComponent<Upgrades>().speed.Length) * 100.0f;
 
         if(isHuman)
             humanSpeedUpgradeBar.localScale = new Vector3(speedPercent/100.0f, 1, 1);
@@ -745,7 +745,7 @@ public class MechController : NetworkBehaviour
 
         //DEFENCE
 
-        float defencePercent = ((float)defenceLevel/(float)GetComponent<Upgrades>().defence.Length) * 100.0f;
+        float defencePercent = ((float)defenceLevel/GetComponent<Upgrades>().defence.Length) * 100.0f;
 
         if(isHuman)
             humanDefenceUpgradeBar.localScale = new Vector3(defencePercent/100.0f, 1, 1);
