@@ -32,7 +32,7 @@ public class NetworkPlayer : NetworkBehaviour
 
         // Only the owning client requests lobby mode; the server sets the SyncVar and every copy's
         // hook reacts.
-        if (base.hasAuthority)
+        if (hasAuthority)
         {
             transform.name = "MyNetworkPlayer";
             CmdLobbyMode();
